@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<p>This site is not registered.</p>
