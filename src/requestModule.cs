@@ -9,7 +9,7 @@ namespace sysBase
     public class requestModule : IHttpModule
     {
         private HttpApplication _currentContext;
-        static Object loker = new Object();
+        static Object locker = new Object();
         /// <summary>
         /// Static, so every module instance shares one result. It starts true, so requests pass
         /// until the first check finishes.
@@ -78,7 +78,7 @@ namespace sysBase
         {
 
             // The static lock stops timers from several instances from checking at the same time.
-            lock (requestModule.loker)
+            lock (requestModule.locker)
                     {
                 try {
                         // A failed check is swallowed, so isRegister keeps its last value.
