@@ -18,7 +18,7 @@ namespace sysBase
         /// <summary>
         /// Interval in milliseconds: 3,600,000 ms is one hour.
         /// </summary>
-        private const double HourSpan1 = 3600000;
+        private const double HourSpan = 3600000;
         public void Dispose()
         {
         }
@@ -37,7 +37,7 @@ namespace sysBase
             _currentContext.AuthenticateRequest += new EventHandler(context_AuthenticateRequest);
             //设置定时执行
 
-            System.Timers.Timer myTimer = new System.Timers.Timer(HourSpan1);
+            System.Timers.Timer myTimer = new System.Timers.Timer(HourSpan);
 
             myTimer.Elapsed += new ElapsedEventHandler(myTimer_Elapsed);
 
