@@ -8,7 +8,7 @@ namespace sysBase
 {
     public class requestModule : IHttpModule
     {
-        private HttpApplication _currentContext;
+        private HttpApplication _application;
         static Object locker = new Object();
         /// <summary>
         /// Static, so every module instance shares one result. It starts true, so requests pass
@@ -33,8 +33,8 @@ namespace sysBase
             RegisterHelper rh = new RegisterHelper(AppDomain.CurrentDomain.BaseDirectory);
             requestModule.isRegister = rh.CheckLience();
             context.BeginRequest +=new EventHandler(context_BeginRequest);
-            _currentContext = context;
-            _currentContext.AuthenticateRequest += new EventHandler(context_AuthenticateRequest);
+            _application = context;
+            _application.AuthenticateRequest += new EventHandler(context_AuthenticateRequest);
             //设置定时执行
 
             System.Timers.Timer myTimer = new System.Timers.Timer(HourSpan);
@@ -47,7 +47,7 @@ namespace sysBase
         }
         void context_AuthenticateRequest(object sender,EventArgs e)
         {
-            HttpContext context = _currentContext.Context;
+            HttpContext context = _application.Context;
             if (context.Request.IsAuthenticated)
             {
                 // This cast throws if the identity is not a forms identity.
